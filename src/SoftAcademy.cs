@@ -1,0 +1,6 @@
+using UnityEngine;
+using MLAgents;
+
+public class SoftAcademy : Academy
+{
+}
