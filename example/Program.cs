@@ -75,13 +75,15 @@ public class SensorScene
         return body;
     }
 
-    // Start on every object before the first frame; then FixedUpdate (the academy steps the agent), the contacts, Update
+    // Start on every object before the first frame; then FixedUpdate (the academy steps the agent), the physics step
+    // (the bodies' moves, the contacts), Update
     public void Frame(params KeyCode[] keys)
     {
         if (!started) Send("Start");
         started = true;
         Input.SetKeysDown(keys);
         Send("FixedUpdate");
+        scene.Simulate();
         Contacts();
         Send("Update");
     }

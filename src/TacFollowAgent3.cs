@@ -74,9 +74,10 @@ public class TacFollowAgent3 : Agent
         // discrete action space
         movement = speed * Time.fixedDeltaTime;
         Debug.Log("speed:" + vectorAction);
-        rb.MovePosition(transform.position + new Vector3(movement * vectorAction[0], 0, movement * vectorAction[1]));
+        Vector3 new_position = transform.position + new Vector3(movement * vectorAction[0], 0, movement * vectorAction[1]);
+        rb.MovePosition(new_position);
 
-        CentralPinPos = transform.position + delta;
+        CentralPinPos = new_position + delta;
         float x = CentralPinPos[0];
         float z = CentralPinPos[2];
 

@@ -88,8 +88,9 @@ public class TacFollowAgent5 : Agent
         // discrete action space
         movement = speed * Time.fixedDeltaTime;
         Debug.Log("speed:" + vectorAction);
-        rb.MovePosition(transform.position + new Vector3(movement * vectorAction[0], 0, movement * vectorAction[1]));
-        CentralPinPos = transform.position + delta;
+        Vector3 new_position = transform.position + new Vector3(movement * vectorAction[0], 0, movement * vectorAction[1]);
+        rb.MovePosition(new_position);
+        CentralPinPos = new_position + delta;
         float x = CentralPinPos[0];
         float z = CentralPinPos[2];
 

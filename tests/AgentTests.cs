@@ -38,10 +38,11 @@ public class AgentTests
     [InlineData(3f, -0.5f, 2f - 0.25f + 2f - 4f)]  // first and second segment
     [InlineData(6f, -8f, 2f)]                     // third
     [InlineData(-5f, 5f, 0f)]                     // none
-    public void TacFollowAgent3IsRewardedByTheDistanceToThePath(float x, float z, float path)
+    [InlineData(6f, -8f, 2f, 1f)]                 // where the action takes it
+    public void TacFollowAgent3IsRewardedByTheDistanceToThePath(float x, float z, float path, float ax = 0f)
     {
         SensorScene s = Play.Started("TacFollowAgent3");
-        Agent agent = Play.StepAt(s, new Vector3(x, 1f, z));
+        Agent agent = Play.StepAt(s, new Vector3(x, 1f, z), ax);
         Assert.Equal(path + 5f - TargetDistance(s), agent.reward, 4);
     }
 
@@ -51,9 +52,10 @@ public class AgentTests
     [InlineData(-3f, 0f, true)]
     [InlineData(15f, -8f, true)]
     [InlineData(5f, -3f, false)]
-    public void TacFollowAgent4EndsPastTheCurvesBounds(float x, float z, bool done)
+    [InlineData(-1.99f, 0f, true, -1f)] // the action takes it past
+    public void TacFollowAgent4EndsPastTheCurvesBounds(float x, float z, bool done, float ax = 0f)
     {
-        Agent agent = Play.StepAt(Play.Started("TacFollowAgent4"), new Vector3(x, 1f, z));
+        Agent agent = Play.StepAt(Play.Started("TacFollowAgent4"), new Vector3(x, 1f, z), ax);
         Assert.Equal(done, agent.done);
     }
 
@@ -75,6 +77,9 @@ public class AgentTests
         s.sensor.SendMessage("OnCollisionEnter", new Collision(three.Take(2).ToArray()));
         Play.Step(s, 0f, 0f);
         Assert.Equal(new[] { 0f, 0f, 0f }, agent.observations.Take(3), new Close());
+
+        // ends where the action takes it past the curve's bounds
+        Assert.True(Play.StepAt(s, new Vector3(-1.99f, 1f, 0f), -1f).done);
     }
 
     [Theory]
