@@ -113,7 +113,6 @@ public class MeshDeformer1 : MonoBehaviour {
         {
             meshCollider.sharedMesh = deformingMesh;
         }
-        NumContactPoints = 0;
         impulse = new Vector3(0.0f, 0.0f, 0.0f);
 
         uniformScale = transform.localScale.x;
@@ -121,6 +120,7 @@ public class MeshDeformer1 : MonoBehaviour {
         {
             UpdateVertex(i);
         }
+        NumContactPoints = 0;
         
 
         deformingMesh.vertices = displacedVertices;

@@ -83,6 +83,12 @@ public class SceneTests
         s.Frame(); // OnCollisionStay
         float pressed = Moved();
         Assert.True(pressed > 0.01f, "pressed " + pressed);
+        for (int i = 0; i < 8; i++) // held down, it keeps giving
+        {
+            s.Frame();
+            Assert.True(Moved() > pressed, "pressed " + Moved());
+            pressed = Moved();
+        }
 
         Play.StepAt(s, Play.Pin(s) + new Vector3(0f, 1f, 0f)); // lifted off the ground
         for (int i = 0; i < 30; i++) s.Frame();
