@@ -47,13 +47,13 @@ public class MeshDeformer1 : MonoBehaviour {
             displacedVertices[i] = originalVertices[i];
         }
         vertexVelocities = new Vector3[originalVertices.Length];
-        impulse = new Vector3(0.0f, 0.0f, 0.0f);
+        impulse = Vector3.zero;
         impulse_scale = 5.0f;
 
         contact_points = new Vector3[MaximumContactPoints];
         for (int i = 0; i < MaximumContactPoints; i ++)
         {
-            contact_points[i] = new Vector3(0f, 0f, 0f);
+            contact_points[i] = Vector3.zero;
         }
 
         // randomization initialization
@@ -104,16 +104,16 @@ public class MeshDeformer1 : MonoBehaviour {
     {
         for (int i = 0; i < NumContactPoints; i++)
         {
-            if (contact_points[i] != new Vector3(0.0f,0.0f,0.0f)){
+            if (contact_points[i] != Vector3.zero){
                 AddDeformingForce(contact_points[i], force, impulse, impulse_scale);
-                contact_points[i] = new Vector3(0.0f, 0.0f, 0.0f);
+                contact_points[i] = Vector3.zero;
             }
         }
         if (NumContactPoints > 0)
         {
             meshCollider.sharedMesh = deformingMesh;
         }
-        impulse = new Vector3(0.0f, 0.0f, 0.0f);
+        impulse = Vector3.zero;
 
         uniformScale = transform.localScale.x;
         for (int i = 0; i < displacedVertices.Length; i++)

@@ -101,7 +101,7 @@ public class TacFollowAgent2 : Agent
 
         
         // running away punishment
-        float distance_origin = Vector3.Distance(new Vector3(0.0f, 0.0f, 0.0f), CentralPinPos);
+        float distance_origin = Vector3.Distance(Vector3.zero, CentralPinPos);
         if (distance_origin > 50.0f) 
         {
             reward += run_away_punish;

@@ -23,7 +23,7 @@ public class TacFollowAgent5 : Agent
     public static int reset;
     private Vector3 CentralPinPos;
     private float movement;
-    private Vector3 average_contact = new Vector3(0.0f, 0.0f, 0.0f);
+    private Vector3 average_contact = Vector3.zero;
 
 
     void Start()
@@ -48,7 +48,7 @@ public class TacFollowAgent5 : Agent
     {
         CentralPinPos = transform.position + delta;
         AddVectorObs(average_contact);
-        average_contact = new Vector3(0.0f, 0.0f,0.0f);
+        average_contact = Vector3.zero;
         Debug.Log("average_contact: " + average_contact);
         AddVectorObs(CentralPinPos);
         Debug.Log("ceter pin: " + CentralPinPos);
@@ -62,7 +62,7 @@ public class TacFollowAgent5 : Agent
     //get collision number
     void OnCollisionEnter(Collision collision)
     {
-        average_contact = new Vector3(0.0f,0.0f,0.0f);
+        average_contact = Vector3.zero;
         NumContactPoints = collision.contacts.Length;
         Debug.Log("Collide: " + NumContactPoints);
         CentralPinPos = transform.position + delta;
@@ -114,7 +114,7 @@ public class TacFollowAgent5 : Agent
 
         
         // running away punishment
-        float distance_origin = Vector3.Distance(new Vector3(0.0f, 0.0f, 0.0f), CentralPinPos);
+        float distance_origin = Vector3.Distance(Vector3.zero, CentralPinPos);
         if (distance_origin > 50.0f) 
         {
             reward += run_away_punish;
