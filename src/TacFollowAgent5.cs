@@ -73,7 +73,7 @@ public class TacFollowAgent5 : Agent
                 average_contact += collision.contacts[i].point - CentralPinPos;
 
             }
-            average_contact = average_contact * 1.0f/NumContactPoints;
+            average_contact = average_contact / NumContactPoints;
         }
     }
 
