@@ -86,8 +86,9 @@ public class SceneTests
         for (int i = 0; i < 8; i++) // held down, it keeps giving
         {
             s.Frame();
-            Assert.True(Moved() > pressed, "pressed " + Moved());
-            pressed = Moved();
+            float now = Moved();
+            Assert.True(now > pressed, "pressed " + now);
+            pressed = now;
         }
 
         Play.StepAt(s, Play.Pin(s) + new Vector3(0f, 1f, 0f)); // lifted off the ground
